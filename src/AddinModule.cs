@@ -32,6 +32,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
 		private System.Windows.Forms.ImageList imageList16;
         private ADXRibbonContextMenu adxShowFormRibbonContextMenu;
         private ADXRibbonButton mbContextRibbonBtn;
+        private ADXOutlookAppEvents adxOutlookEvents;
         private static OutlookFolderController _folderController;
         private bool pluginEnabled;
 
@@ -69,6 +70,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
         this.saveAndCloseBuiltInControl = new AddinExpress.MSO.ADXBuiltInControl(this.components);
         this.adxShowFormRibbonContextMenu = new AddinExpress.MSO.ADXRibbonContextMenu(this.components);
         this.mbContextRibbonBtn = new AddinExpress.MSO.ADXRibbonButton(this.components);
+        this.adxOutlookEvents = new AddinExpress.MSO.ADXOutlookAppEvents(this.components);
         // 
         // pluginCommandBar
         // 
@@ -127,7 +129,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
         // 
         this.saveAndCloseRibCommand.Id = "1975";
         this.saveAndCloseRibCommand.IdMso = "SaveAndClose";
-        this.saveAndCloseRibCommand.Ribbons = AddinExpress.MSO.ADXRibbons.msrOutlookMailCompose;
+        this.saveAndCloseRibCommand.Ribbons = AddinExpress.MSO.ADXRibbons.msrOutlookAppointment;
         this.saveAndCloseRibCommand.OnAction += new AddinExpress.MSO.ADXRibbonCommand_EventHandler(this.SaveAndCloseRibCommand_OnAction);
         // 
         // saveAndCloseBuiltInControl
@@ -153,6 +155,12 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
         this.mbContextRibbonBtn.ImageList = this.imageList16;
         this.mbContextRibbonBtn.ImageTransparentColor = System.Drawing.Color.Transparent;
         this.mbContextRibbonBtn.Ribbons = AddinExpress.MSO.ADXRibbons.msrOutlookExplorer;
+        this.mbContextRibbonBtn.OnClick += new AddinExpress.MSO.ADXRibbonOnAction_EventHandler(this.MbContextRibbonBtnOnClick);
+        this.mbContextRibbonBtn.PropertyChanging += new AddinExpress.MSO.ADXRibbonPropertyChanging_EventHandler(this.MbContextRibbonBtnPropertyChanging);
+        // 
+        // adxOutlookEvents
+        // 
+        this.adxOutlookEvents.ItemSend += new AddinExpress.MSO.ADXOlItemSend_EventHandler(this.AdxOutlookEvents_ItemSend);
         // 
         // AddinModule
         // 
@@ -351,6 +359,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
                 SavePluginSettings();
             }
 
+            Localization.SetCurrentLanguage(PluginSettings.Instance.InternalPluginSettings.CultureInfo);
             PluginSettings.Instance.UserSmtpAddress = GetUserEmailAddress();
             // Set last, only after every setting is in place.
             pluginEnabled = true;

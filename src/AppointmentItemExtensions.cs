@@ -38,7 +38,8 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
 
             // Defaults come from the plugin settings for the appointment's busy status, so any
             // property missing or empty on the item falls back to that status's configured value.
-            AbsenceSetting  result = appointment.GetDefaultAbsenceSetting();
+            var defaultSetting = appointment.GetDefaultAbsenceSetting();
+            AbsenceSetting  result = new AbsenceSetting { AbsenceReason = defaultSetting.AbsenceReason, CallForwardOption = defaultSetting.CallForwardOption, CallForwardNumber = defaultSetting.CallForwardNumber };
             string defaultValue = GetAbsenceReasonEnglishText(result.AbsenceReason);
             var reasonAsString = appointment.GetStringValue(ItemPropertyNames.AbsenceReason, defaultValue);
             if (!string.IsNullOrEmpty(reasonAsString))
@@ -337,7 +338,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
             }
         }
 
-        private static string GetUserPropertyName(this string propertyName)
+        internal static string GetUserPropertyName(this string propertyName)
         {
             return !string.IsNullOrEmpty(PluginSettings.Instance.UserSmtpAddress) ? string.Format("{0} - {1}", PluginSettings.Instance.UserSmtpAddress.ToLower(),propertyName) : propertyName;
         }

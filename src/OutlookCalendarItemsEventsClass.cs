@@ -26,7 +26,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
 
             // The presence of this property means the appointment was already handled, so no
             // second popup appears.
-            var mobiltBedriftsnettPropertyValue = appointment.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett);
+            var mobiltBedriftsnettPropertyValue = appointment.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());
             if (mobiltBedriftsnettPropertyValue == null &&
                 appointment.MeetingStatus == OlMeetingStatus.olNonMeeting)
             {

@@ -195,11 +195,11 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
 
             config.SetAbsenceSetting(new AbsenceSetting()
                                          {
-                                             AbsenceType = AbsenceType.OutOfOffice,
-                                             AbsenceReason = AbsenceReason.NotInOffice,
+                                             AbsenceType = AbsenceType.OnLeave,
+                                             AbsenceReason = AbsenceReason.OnLeave,
                                              AskForAllAppointments = true,
                                              CallForwardNumber = "+4512345678",
-                                             CallForwardOption = CallForwardOption.SpecificNumber,
+                                             CallForwardOption = CallForwardOption.Number,
                                              EnableUpdates = true
                                          });
 
@@ -207,26 +207,26 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
                                          {
                                              AbsenceType = AbsenceType.Busy,
                                              AskForAllAppointments = false,
-                                             CallForwardOption = CallForwardOption.NoCallForward,
+                                             CallForwardOption = CallForwardOption.NoForwarding,
                                              EnableUpdates = false
                                          });
 
             config.SetAbsenceSetting(new AbsenceSetting()
                                          {
-                                             AbsenceType = AbsenceType.Tentative,
-                                             AbsenceReason = AbsenceReason.InMeeting,
+                                             AbsenceType = AbsenceType.BackSoon,
+                                             AbsenceReason = AbsenceReason.Meeting,
                                              AskForAllAppointments = true,
                                              CallForwardNumber = "+4587654321",
-                                             CallForwardOption = CallForwardOption.ExternalSwitchboard,
+                                             CallForwardOption = CallForwardOption.SwitchBoard,
                                              EnableUpdates = true
                                          });
 
             config.SetAbsenceSetting(new AbsenceSetting()
                                          {
-                                             AbsenceType = AbsenceType.Free,
+                                             AbsenceType = AbsenceType.Available,
                                              AbsenceReason = AbsenceReason.NotAvailable,
                                              AskForAllAppointments = true,
-                                             CallForwardOption = CallForwardOption.PersonalAssistant,
+                                             CallForwardOption = CallForwardOption.MyAnsweringService,
                                              EnableUpdates = true
                                          });
 

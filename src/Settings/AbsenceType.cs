@@ -1,0 +1,10 @@
+namespace ElvoNo.Cccp.Settings
+{
+    public enum AbsenceType
+    {
+        Available,
+        BackSoon,
+        Busy,
+        OnLeave
+    }
+}
