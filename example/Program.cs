@@ -1,9 +1,11 @@
 // The example host: it plays Outlook and Add-in Express with the stand-ins in stubs/, loads the
 // real add-in for Outlook 16 and reads an Outlook user's commands, one a line.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using AddinExpress.MSO;
 using Microsoft.Office.Interop.Outlook;
@@ -27,7 +29,9 @@ namespace Belverex.MicrosoftSync.Plugin.Example
 
         private readonly TextReader input;
         private readonly TextWriter output;
-        private readonly Timer dialogTimer = new Timer { Interval = 100 };
+        private readonly System.Windows.Forms.Timer dialogTimer = new System.Windows.Forms.Timer { Interval = 100 };
+        private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        private Form shownDialog;
 
         public Host(string serverSideConfigurationXml, TextReader input, TextWriter output)
         {
@@ -59,6 +63,16 @@ namespace Belverex.MicrosoftSync.Plugin.Example
 
         public void Start()
         {
+            // Lines are read on a thread of their own, so that an open dialog keeps painting.
+            new Thread(() =>
+            {
+                string line;
+                while ((line = input.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
             dialogTimer.Start();
             Module = new AddinModule();
             Module.Load(Outlook, 16);
@@ -67,8 +81,7 @@ namespace Belverex.MicrosoftSync.Plugin.Example
 
         public void Run()
         {
-            string line;
-            while ((line = input.ReadLine()) != null && line.Trim() != "quit")
+            foreach (var line in lines.GetConsumingEnumerable().TakeWhile(line => line.Trim() != "quit"))
             {
                 try
                 {
@@ -185,7 +198,7 @@ namespace Belverex.MicrosoftSync.Plugin.Example
         }
 
         /// <summary>
-        /// Shows a modal dialog's controls and reads lines until one clicks a button: "#n value"
+        /// Shows a modal dialog's controls once and takes lines until one clicks a button: "#n value"
         /// sets the n-th combo box, text box or check box (on/off), any other line clicks the
         /// button of that text.
         /// </summary>
@@ -197,9 +210,14 @@ namespace Belverex.MicrosoftSync.Plugin.Example
                 return;
             }
 
-            dialogTimer.Stop();
             var controls = AllControls(dialog).ToList();
             var inputs = controls.Where(c => c is ComboBox || c is TextBox || c is CheckBox).ToList();
+            if (dialog == shownDialog)
+            {
+                TakeAnswers(dialog, controls, inputs);
+                return;
+            }
+            shownDialog = dialog;
             output.WriteLine("dialog \"{0}\"", dialog.Text);
             foreach (var control in controls.Where(c => !(c is Button) && (c.Text != "" || inputs.Contains(c))))
             {
@@ -208,9 +226,13 @@ namespace Belverex.MicrosoftSync.Plugin.Example
                 output.WriteLine("  {0}{1}{2}", index < 0 ? "" : "#" + (index + 1) + " ", control.Text, checkBox == null ? "" : checkBox.Checked ? " [on]" : " [off]");
             }
             output.WriteLine("  {0}", string.Join(" ", controls.OfType<Button>().Select(b => "(" + b.Text + ")")));
+            TakeAnswers(dialog, controls, inputs);
+        }
 
+        private void TakeAnswers(Form dialog, List<Control> controls, List<Control> inputs)
+        {
             string line;
-            while ((line = input.ReadLine()) != null)
+            while (lines.TryTake(out line))
             {
                 var parts = line.Split(new[] { ' ' }, 2);
                 int number;
@@ -223,15 +245,14 @@ namespace Belverex.MicrosoftSync.Plugin.Example
                 if (button != null)
                 {
                     button.PerformClick();
-                    break;
+                    return;
                 }
                 output.WriteLine("no button \"{0}\"", line);
             }
-            if (line == null)
+            if (lines.IsCompleted)
             {
                 dialog.Close();
             }
-            dialogTimer.Start();
         }
 
         private static void SetValue(Control control, string value)

@@ -28,7 +28,7 @@ namespace AddinExpress.MSO
 
     public enum ADXOfficeHostApp { ohaOutlook = 1 }
 
-    public enum ADXOlDefaultFolders { olFolderInbox = 6, olFolderCalendar = 9 }
+    public enum ADXOlDefaultFolders { olFolderCalendar = 9 }
 
     public enum ADXRibbonControlPropertyType { Visible }
 
@@ -49,8 +49,6 @@ namespace AddinExpress.MSO
     public interface IRibbonControl
     {
         string Id { get; }
-        string Tag { get; }
-        object Context { get; }
     }
 
     public class ADXCancelEventArgs : EventArgs
@@ -338,10 +336,6 @@ namespace AddinExpress.MSO
         }
 
         public string Id { get; }
-
-        public string Tag => null;
-
-        public object Context => null;
     }
 
     public class ADXOutlookAppEvents : Component

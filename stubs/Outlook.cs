@@ -71,13 +71,10 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     [ComImport, Guid("6D1A0B01-3C52-4E0F-9A61-0F7E2B5C0002"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    public interface Selection : IEnumerable
+    public interface Selection
     {
         int Count { get; }
         object this[object index] { get; }
-
-        // Declared again so that foreach works through a wrapper, which Mono can't cast to IEnumerable.
-        new IEnumerator GetEnumerator();
     }
 
     [ComImport, Guid("6D1A0B01-3C52-4E0F-9A61-0F7E2B5C0003"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
@@ -129,7 +126,6 @@ namespace Microsoft.Office.Interop.Outlook
         string Subject { get; set; }
         string Body { get; set; }
         bool UnRead { get; set; }
-        bool Sent { get; }
         void Save();
         object Move(MAPIFolder DestFldr);
     }
@@ -155,8 +151,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface UserProperties : IEnumerable
     {
-        int Count { get; }
-        UserProperty this[object index] { get; }
         UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat);
         UserProperty Find(string Name);
     }
@@ -264,8 +258,6 @@ namespace Microsoft.Office.Interop.Outlook
         public string Body { get; set; }
 
         public bool UnRead { get; set; } = true;
-
-        public bool Sent { get; }
     }
 
     public class OutlookAppointment : OutlookItem, AppointmentItem
@@ -412,10 +404,6 @@ namespace Microsoft.Office.Interop.Outlook
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
         private readonly List<string> names = new List<string>();
 
-        public int Count => names.Count;
-
-        public UserProperty this[object index] => new OutlookUserProperty(values, names[Convert.ToInt32(index) - 1]);
-
         public UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat)
         {
             if (!values.ContainsKey(Name))
@@ -516,8 +504,6 @@ namespace Microsoft.Office.Interop.Outlook
         public int Count => items.Length;
 
         public object this[object index] => items[Convert.ToInt32(index) - 1];
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     internal class OutlookInspector : Inspector
