@@ -183,10 +183,9 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         /// <summary>Opens the item in an inspector, which becomes the active one.</summary>
-        public Inspector OpenInspector(object item)
+        public void OpenInspector(object item)
         {
             inspectedItem = item;
-            return new OutlookInspector(item);
         }
 
         public void CloseInspector()

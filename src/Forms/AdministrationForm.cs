@@ -26,10 +26,10 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Forms
 
             var settings = PluginSettings.Instance;
             absenceSettingsEnabledCheckBox.Checked = settings.AbsenceSettingsEnabled;
+            LabelRows();
             for (var row = 0; row < AbsenceTypes.Length; row++)
             {
                 var setting = settings.GetAbsenceSetting(AbsenceTypes[row]) ?? new AbsenceSetting();
-                AbsenceComboBoxes.Fill(absenceReasonComboBoxes[row], callForwardOptionComboBoxes[row]);
                 absenceReasonComboBoxes[row].SelectedIndex = (int)setting.AbsenceReason;
                 callForwardOptionComboBoxes[row].SelectedIndex = (int)setting.CallForwardOption;
                 callForwardNumberTextBoxes[row].Text = setting.CallForwardNumber;
@@ -40,7 +40,6 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Forms
 
             languageComboBox.SelectedIndex = Math.Max(0, Array.IndexOf(CultureNames, settings.InternalPluginSettings.CultureInfo.Name));
             languageComboBox.SelectedIndexChanged += LanguageComboBox_SelectedIndexChanged;
-            LabelBusyStates();
         }
 
         private CultureInfo SelectedCulture
@@ -48,11 +47,15 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Forms
             get { return new CultureInfo(CultureNames[languageComboBox.SelectedIndex]); }
         }
 
-        private void LabelBusyStates()
+        /// <summary>
+        /// Labels each row with its busy state and fills its combos in the current language.
+        /// </summary>
+        private void LabelRows()
         {
             for (var row = 0; row < AbsenceTypes.Length; row++)
             {
                 busyStateLabels[row].Text = BusyStates.ResourceManager.GetString(BusyStateNames[row]);
+                AbsenceComboBoxes.Fill(absenceReasonComboBoxes[row], callForwardOptionComboBoxes[row]);
             }
         }
 
@@ -62,11 +65,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Forms
             Localization.SetCurrentLanguage(culture);
             Localization.UpdateUiLanguageForControls(Controls, resources, culture);
             resources.ApplyResources(this, "$this", culture);
-            LabelBusyStates();
-            for (var row = 0; row < AbsenceTypes.Length; row++)
-            {
-                AbsenceComboBoxes.Fill(absenceReasonComboBoxes[row], callForwardOptionComboBoxes[row]);
-            }
+            LabelRows();
         }
 
         private void OkButton_Click(object sender, EventArgs e)
