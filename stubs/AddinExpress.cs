@@ -368,12 +368,25 @@ namespace AddinExpress.MSO
             this.module = module;
         }
 
-        /// <summary>Passes the items added to the host's default folder of that type to ProcessItemAdd.</summary>
+        /// <summary>
+        /// Passes the items added to the host's default folder of that type to ProcessItemAdd. What it throws
+        /// goes to Application.OnThreadException, as for a handler run from the message loop, not to the saver.
+        /// </summary>
         public void ConnectTo(ADXOlDefaultFolders folderType, bool eventClassReleasesComObject)
         {
             var application = (_Application)module.HostApplication;
             items = application.Session.GetDefaultFolder((OlDefaultFolders)folderType).Items;
-            items.ItemAdd += ProcessItemAdd;
+            items.ItemAdd += item =>
+            {
+                try
+                {
+                    ProcessItemAdd(item);
+                }
+                catch (System.Exception ex)
+                {
+                    System.Windows.Forms.Application.OnThreadException(ex);
+                }
+            };
         }
 
         public abstract void ProcessItemAdd(object item);

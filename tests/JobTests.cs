@@ -27,16 +27,20 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Tests
             Assert.Equal("en", host.Read<InternalPluginSettings>().CultureName);
             // The user's SMTP address prefixes the names of the appointment's properties.
             Assert.Equal("Meeting", host.Property(1, ItemPropertyNames.AbsenceReason));
-            var log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Belverex\Belverex Outlook Synchronization Plug-in") + @"\log.sil";
-            Assert.Contains("User smtp address: '" + TestHost.SmtpAddress + "'", File.ReadAllText(log));
+            Assert.Contains("User smtp address: '" + TestHost.SmtpAddress + "'", TestHost.ReadLog());
         }
 
         [Fact]
         public void WithoutConfigurationTheUserIsToldAndEveryButtonDoesNothing()
         {
+            var logged = TestHost.ReadLog().Length;
             var host = TestHost.Run(null, output, "OK", "new busy Team meeting", "select 1", "menu", "ribbonmenu", "open 1", "saveclose", "send 1 accepted", "settings");
 
             Assert.Contains("dialog \"Mobilt Bedriftsnett - Error\"", output.ToString());
+            // The add-in's exception from the calendar hook is logged and the save goes on.
+            Assert.Contains("appointment 1 saved", output.ToString());
+            Assert.DoesNotContain("error:", output.ToString());
+            Assert.Contains("PluginSettingsException", TestHost.ReadLog(logged));
             Assert.Equal(1, output.Dialogs());
             Assert.Null(host.Property(1, ItemPropertyNames.UpdateMobiltBedriftsnett));
         }

@@ -11,6 +11,8 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Tests
     {
         internal const string SmtpAddress = "ola.nordmann@example.com";
 
+        internal static readonly string LogFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Belverex\Belverex Outlook Synchronization Plug-in") + @"\log.sil";
+
         internal static readonly string SampleConfiguration = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerSideConfiguration.xml"));
 
         /// <summary>
@@ -41,6 +43,11 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Tests
         internal static T Read<T>(this Host host) where T : class, new()
         {
             return new OutlookFolderController(host.Outlook, Host.SettingsFolderName).ReadConfiguration<T>();
+        }
+
+        internal static string ReadLog(int from = 0)
+        {
+            return File.Exists(LogFile) ? File.ReadAllText(LogFile).Substring(from) : "";
         }
 
         internal static int Dialogs(this StringWriter output)
