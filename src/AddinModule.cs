@@ -500,7 +500,10 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
             if (form.InvokeRequired)
                 form.Invoke(new MethodInvoker(form.Show));
             else
+            {
                 form.ShowDialog();
+                form.Dispose();
+            }
         }
 
         private void SaveAndCloseRibCommand_OnAction(object sender, IRibbonControl control, 

@@ -31,9 +31,17 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
             // The enable flag acts as a presence marker: without it no setting is read at all and
             // the caller gets null, even if the other properties exist.
             var item = appointment.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());            
-            if (item == null || item.Value == null || string.IsNullOrEmpty(item.Value))
+            try
             {
-                return null;
+                if (item == null || item.Value == null || string.IsNullOrEmpty(item.Value))
+                {
+                    return null;
+                }
+            }
+            finally
+            {
+                if (item != null)
+                    Marshal.ReleaseComObject(item);
             }
 
             // Defaults come from the plugin settings for the appointment's busy status, so any
@@ -75,14 +83,22 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
         private static bool GetCurrentMobiltBedriftsnettEnabledState(this AppointmentItem item)
         {
             var property = item.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());            
-            if (property == null || property.Value == null || string.IsNullOrEmpty(property.Value))
+            try
             {
-                return false;
-            }
-            bool result;
-            bool.TryParse(property.Value, out result);
+                if (property == null || property.Value == null || string.IsNullOrEmpty(property.Value))
+                {
+                    return false;
+                }
+                bool result;
+                bool.TryParse(property.Value, out result);
 
-            return result;
+                return result;
+            }
+            finally
+            {
+                if (property != null)
+                    Marshal.ReleaseComObject(property);
+            }
         }
 
         /// <summary>
@@ -113,11 +129,19 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
         private static string GetStringValue(this AppointmentItem item, string propertyName, string defaultValue)
         {
             var property = item.UserProperties.Find(propertyName.GetUserPropertyName());
-            if (property == null || property.Value == null || string.IsNullOrEmpty(property.Value))
+            try
             {
-                return defaultValue;
+                if (property == null || property.Value == null || string.IsNullOrEmpty(property.Value))
+                {
+                    return defaultValue;
+                }
+                return (string)property.Value;
             }
-            return (string)property.Value;
+            finally
+            {
+                if (property != null)
+                    Marshal.ReleaseComObject(property);
+            }
         }
 
         public static AbsenceSetting GetDefaultAbsenceSetting(this AppointmentItem appointment)

@@ -413,7 +413,7 @@ namespace Microsoft.Office.Interop.Outlook
             return ComWrapper.Wrap<UserProperty>(new OutlookUserProperty(values, Name));
         }
 
-        public UserProperty Find(string Name) => values.ContainsKey(Name) ? new OutlookUserProperty(values, Name) : null;
+        public UserProperty Find(string Name) => values.ContainsKey(Name) ? ComWrapper.Wrap<UserProperty>(new OutlookUserProperty(values, Name)) : null;
 
         public IEnumerator GetEnumerator() => names.Select(n => new OutlookUserProperty(values, n)).ToList().GetEnumerator();
 

@@ -37,7 +37,10 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Legacy
         public static bool LegacySettingsExists()
         {
             // Only checks for the key; opening it does not create it.
-            return Registry.CurrentUser.OpenSubKey(RegistryPath) != null;
+            using (var key = Registry.CurrentUser.OpenSubKey(RegistryPath))
+            {
+                return key != null;
+            }
         }
 
         public static T ReadValue<T>(string name, T defaultValue)
@@ -46,27 +49,29 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Legacy
             {
                 // Opens for writing and creates the key when absent, so reading a value can leave
                 // an empty key behind.
-                RegistryKey reg = Registry.CurrentUser.OpenSubKey(RegistryPath, true) ?? Registry.CurrentUser.CreateSubKey(RegistryPath);
-                if (reg == null) return defaultValue;
+                using (RegistryKey reg = Registry.CurrentUser.OpenSubKey(RegistryPath, true) ?? Registry.CurrentUser.CreateSubKey(RegistryPath))
+                {
+                    if (reg == null) return defaultValue;
 
-                object value = reg.GetValue(name, defaultValue);
-                object returnValue;
+                    object value = reg.GetValue(name, defaultValue);
+                    object returnValue;
 
-                // Values may be stored as strings such as "True"; these are parsed to match T,
-                // otherwise the cast below would fail and the default would be returned.
-                if (typeof(T) == typeof(bool) && value is string)
-                {
-                    returnValue = bool.Parse((string)value);
+                    // Values may be stored as strings such as "True"; these are parsed to match T,
+                    // otherwise the cast below would fail and the default would be returned.
+                    if (typeof(T) == typeof(bool) && value is string)
+                    {
+                        returnValue = bool.Parse((string)value);
+                    }
+                    else if (typeof(T) == typeof(Language) && value is string)
+                    {
+                        returnValue = Enum.Parse(typeof (Language), (string) value);
+                    }
+                    else
+                    {
+                        returnValue = value;
+                    }
+                    return (T)returnValue;
                 }
-                else if (typeof(T) == typeof(Language) && value is string)
-                {
-                    returnValue = Enum.Parse(typeof (Language), (string) value);
-                }
-                else
-                {
-                    returnValue = value;
-                }
-                return (T)returnValue;
             }
             catch (Exception)
             {
@@ -78,25 +83,27 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Legacy
         {
             try
             {
-                // When the subkey is missing, the main plug-in key is created and read instead, so
-                // the value lookup there usually misses and returns the default.
-                RegistryKey reg = Registry.CurrentUser.OpenSubKey(rootKeyPath, true) ?? Registry.CurrentUser.CreateSubKey(RegistryPath);
-                if (reg == null) return defaultValue;
-
-                object value = reg.GetValue(name, defaultValue);
-                object returnValue;
-
-                // Unlike the two-argument overload, Language values stored as strings are not
-                // parsed here.
-                if (typeof(T) == typeof(bool) && value is string)
+                // When the subkey is missing it is created empty, so the value lookup misses and
+                // returns the default.
+                using (RegistryKey reg = Registry.CurrentUser.OpenSubKey(rootKeyPath, true) ?? Registry.CurrentUser.CreateSubKey(rootKeyPath))
                 {
-                    returnValue = bool.Parse((string)value);
+                    if (reg == null) return defaultValue;
+
+                    object value = reg.GetValue(name, defaultValue);
+                    object returnValue;
+
+                    // Unlike the two-argument overload, Language values stored as strings are not
+                    // parsed here.
+                    if (typeof(T) == typeof(bool) && value is string)
+                    {
+                        returnValue = bool.Parse((string)value);
+                    }
+                    else
+                    {
+                        returnValue = value;
+                    }
+                    return (T)returnValue;
                 }
-                else
-                {
-                    returnValue = value;
-                }
-                return (T)returnValue;
             }
             catch (Exception)
             {
@@ -110,16 +117,17 @@ namespace Belverex.MicrosoftSync.Plugin.Ui.Legacy
             // gone.
             Registry.CurrentUser.DeleteSubKeyTree(RegistryPath, throwOnMissingSubKey: false);
 
-            var teleonrRegistryKey = Registry.CurrentUser.OpenSubKey(BelverexRegistryPath, writable: true);
-
-            if (teleonrRegistryKey == null)
-                return;
-
-            // The parent vendor key is removed only if nothing else is stored under it, so other
-            // software's settings there are kept.
-            if (teleonrRegistryKey.SubKeyCount == 0 && teleonrRegistryKey.ValueCount == 0)
+            using (var teleonrRegistryKey = Registry.CurrentUser.OpenSubKey(BelverexRegistryPath, writable: true))
             {
-                Registry.CurrentUser.DeleteSubKey(BelverexRegistryPath, throwOnMissingSubKey: false);
+                if (teleonrRegistryKey == null)
+                    return;
+
+                // The parent vendor key is removed only if nothing else is stored under it, so other
+                // software's settings there are kept.
+                if (teleonrRegistryKey.SubKeyCount == 0 && teleonrRegistryKey.ValueCount == 0)
+                {
+                    Registry.CurrentUser.DeleteSubKey(BelverexRegistryPath, throwOnMissingSubKey: false);
+                }
             }
         }
     }
