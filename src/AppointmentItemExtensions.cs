@@ -30,18 +30,9 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
 
             // The enable flag acts as a presence marker: without it no setting is read at all and
             // the caller gets null, even if the other properties exist.
-            var item = appointment.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());            
-            try
+            if (string.IsNullOrEmpty(appointment.GetStringValue(ItemPropertyNames.UpdateMobiltBedriftsnett, null)))
             {
-                if (item == null || item.Value == null || string.IsNullOrEmpty(item.Value))
-                {
-                    return null;
-                }
-            }
-            finally
-            {
-                if (item != null)
-                    Marshal.ReleaseComObject(item);
+                return null;
             }
 
             // Defaults come from the plugin settings for the appointment's busy status, so any
@@ -82,23 +73,10 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
         /// </summary>
         private static bool GetCurrentMobiltBedriftsnettEnabledState(this AppointmentItem item)
         {
-            var property = item.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());            
-            try
-            {
-                if (property == null || property.Value == null || string.IsNullOrEmpty(property.Value))
-                {
-                    return false;
-                }
-                bool result;
-                bool.TryParse(property.Value, out result);
+            bool result;
+            bool.TryParse(item.GetStringValue(ItemPropertyNames.UpdateMobiltBedriftsnett, string.Empty), out result);
 
-                return result;
-            }
-            finally
-            {
-                if (property != null)
-                    Marshal.ReleaseComObject(property);
-            }
+            return result;
         }
 
         /// <summary>
