@@ -3,6 +3,7 @@ using AddinExpress.MSO;
 using ElvoNo.Cccp.Settings;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;
+using Marshal = System.Runtime.InteropServices.Marshal;
 
 namespace Belverex.MicrosoftSync.Plugin.Ui
 {
@@ -27,6 +28,8 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
             // The presence of this property means the appointment was already handled, so no
             // second popup appears.
             var mobiltBedriftsnettPropertyValue = appointment.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());
+            if (mobiltBedriftsnettPropertyValue != null)
+                Marshal.ReleaseComObject(mobiltBedriftsnettPropertyValue);
             if (mobiltBedriftsnettPropertyValue == null &&
                 appointment.MeetingStatus == OlMeetingStatus.olNonMeeting)
             {
