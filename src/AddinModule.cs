@@ -415,6 +415,7 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
             MethodInvoker del = () =>
             {
                 form.ShowDialog();
+                form.Dispose();
             };
 
             if (form.InvokeRequired)
