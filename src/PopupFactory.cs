@@ -24,32 +24,33 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
             // GetDefaultAbsenceSetting is assumed to return a setting here; a null would throw.
             if (appointment.GetDefaultAbsenceSetting().AskForAllAppointments)
             {
-                var apptPopup = new AppointmentPopup();
-
-                // Prefers a setting already on the appointment over the default for its busy
-                // state.
-                apptPopup.AbsenceSetting = appointment.GetCurrentOrDefaultAbsenceSetting() ?? appointment.GetDefaultAbsenceSetting();
-                apptPopup.BusyStateText = appointment.GetBusyStateString();
-
-                var result = apptPopup.ShowDialog();
-
-                switch (result)
+                using (var apptPopup = new AppointmentPopup())
                 {
-                    case DialogResult.Cancel:
-                        return false;
+                    // Prefers a setting already on the appointment over the default for its busy
+                    // state.
+                    apptPopup.AbsenceSetting = appointment.GetCurrentOrDefaultAbsenceSetting() ?? appointment.GetDefaultAbsenceSetting();
+                    apptPopup.BusyStateText = appointment.GetBusyStateString();
 
-                    // Ignore stores the do-not-update mark, so the appointment is skipped later
-                    // too.
-                    case DialogResult.Ignore:
-                        appointment.SetDoNotUpdateMobiltBedriftsnett();
-                        break;
+                    var result = apptPopup.ShowDialog();
 
-                    default:
-                        appointment.SetAbsenceSettings(apptPopup.AbsenceSetting);
-                        break;
+                    switch (result)
+                    {
+                        case DialogResult.Cancel:
+                            return false;
+
+                        // Ignore stores the do-not-update mark, so the appointment is skipped later
+                        // too.
+                        case DialogResult.Ignore:
+                            appointment.SetDoNotUpdateMobiltBedriftsnett();
+                            break;
+
+                        default:
+                            appointment.SetAbsenceSettings(apptPopup.AbsenceSetting);
+                            break;
+                    }
+
+                    return true;
                 }
-
-                return true;
             }
 
             // Without asking, the default for the appointment's busy state is applied directly.
