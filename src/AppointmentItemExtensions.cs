@@ -30,9 +30,18 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
 
             // The enable flag acts as a presence marker: without it no setting is read at all and
             // the caller gets null, even if the other properties exist.
-            if (string.IsNullOrEmpty(appointment.GetStringValue(ItemPropertyNames.UpdateMobiltBedriftsnett, null)))
+            var item = appointment.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());            
+            try
             {
-                return null;
+                if (item == null || item.Value == null || string.IsNullOrEmpty(item.Value))
+                {
+                    return null;
+                }
+            }
+            finally
+            {
+                if (item != null)
+                    Marshal.ReleaseComObject(item);
             }
 
             // Defaults come from the plugin settings for the appointment's busy status, so any
@@ -73,10 +82,23 @@ namespace Belverex.MicrosoftSync.Plugin.Ui
         /// </summary>
         private static bool GetCurrentMobiltBedriftsnettEnabledState(this AppointmentItem item)
         {
-            bool result;
-            bool.TryParse(item.GetStringValue(ItemPropertyNames.UpdateMobiltBedriftsnett, string.Empty), out result);
+            var property = item.UserProperties.Find(ItemPropertyNames.UpdateMobiltBedriftsnett.GetUserPropertyName());            
+            try
+            {
+                if (property == null || property.Value == null || string.IsNullOrEmpty(property.Value))
+                {
+                    return false;
+                }
+                bool result;
+                bool.TryParse(property.Value, out result);
 
-            return result;
+                return result;
+            }
+            finally
+            {
+                if (property != null)
+                    Marshal.ReleaseComObject(property);
+            }
         }
 
         /// <summary>
